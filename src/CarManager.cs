@@ -199,11 +199,12 @@ public class CarManager : MonoBehaviour {
 		if (transform.position.y < startPos.y - 25) {
 			//Move car back to last checkpoint
 			if (RaceManager.isReady) {
-				// Index -1 is used as the respawn point and index 0 as the facing reference; the
-				// 180 degree turn after it flips the resulting rotation.
+				// Offset -1 (the checkpoint behind the car, the lap's last one before the first) is
+				// the respawn point and offset 0 the facing reference; the 180 degree turn after it
+				// flips the resulting rotation.
 				transform.position = RaceManager.GetCheckpointLocation(0, -1);				
 				//Reset rotation to correspond with next checkpoint
-				transform.rotation = Quaternion.FromToRotation(RaceManager.GetCheckpointLocation(0, 0), RaceManager.GetCheckpointLocation(0, -1));	
+				transform.rotation = Quaternion.LookRotation(RaceManager.GetCheckpointLocation(0, -1) - RaceManager.GetCheckpointLocation(0, 0));	
 				transform.Rotate (new Vector3(0,180,0));
 			} else
 				//Or make usure user doesn't go under bound

@@ -785,6 +785,7 @@ public class Globals : MonoBehaviour
         GameObject boundaries = new GameObject("Track Boundaries");
         GameObject terrain = new GameObject("Track");
         GameObject powerups = new GameObject("Powerups");
+        trackProgress = 0;
 
         INIFile.SetReadPath(path + "/" + trackName + ".lev");
         int nSprites = System.Convert.ToInt32(INIFile.IniReadValue("Sprites", "Count"));
@@ -800,6 +801,7 @@ public class Globals : MonoBehaviour
             Transform t = shadow.transform;
             Globals.SetupTransformFromString(toParse, ref t);
             shadow.AddComponent<VSprite>();
+            trackProgress++;
         }
 
         int nAudios = System.Convert.ToInt32(INIFile.IniReadValue("Ambient", "Count"));
@@ -831,6 +833,7 @@ public class Globals : MonoBehaviour
             s.maxDistance = range;
             s.minDistance = range;
             s.Play();
+            trackProgress++;
         }
 
         int nModels = System.Convert.ToInt32(INIFile.IniReadValue("Models", "Count")); 
@@ -875,6 +878,7 @@ public class Globals : MonoBehaviour
             // Must come after parenting. SetupTransformFromString sets world position and
             // rotation, but localScale is relative to the Track parent.
             Globals.SetupTransformFromString(toParse, ref t);
+            trackProgress++;
         }
 
         int nBounds = System.Convert.ToInt32(INIFile.IniReadValue("Boundaries", "Count"));
@@ -908,6 +912,7 @@ public class Globals : MonoBehaviour
             collider.GetComponent<MeshCollider>().sharedMaterial = Globals.getTrackMat();
             Transform t = collider.transform;
             Globals.SetupTransformFromString(toParse, ref t);
+            trackProgress++;
         }
 
         bool useMap = System.Convert.ToBoolean(INIFile.IniReadValue("Hudmap", "UseHudmap"));
@@ -968,7 +973,7 @@ public class Globals : MonoBehaviour
             // The tag comes from field 10, so every power-up entry needs 11 fields, and the tag
             // must already be defined in the project.
             terra.tag = toParse.Split(",".ToCharArray())[10];
-
+            trackProgress++;
         }
     }
 }

@@ -134,8 +134,8 @@ public class RaceManager : MonoBehaviour {
 
     public static Vector3 GetCheckpointLocation( int vehID, int offset = 0){
 	    // The offset looks ahead from the car's current target checkpoint, for example 1 for the
-	    // one after it.
-	    return CheckpointLocations[CheckpointStates[vehID] + offset];
+	    // one after it; the index wraps round the loop, so -1 before the first is the last.
+	    return CheckpointLocations[(CheckpointStates[vehID] + offset + CheckpointLocations.Length) % CheckpointLocations.Length];
     }
     
     public static string getLapsString(int vehID){
