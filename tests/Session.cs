@@ -59,12 +59,13 @@ public sealed class Session : IDisposable
     /// <summary>Clicks Next or Previous on the current chooser until the box names what is wanted.</summary>
     public void Choose(string name)
     {
-        for (int i = 0; i < 5 && !Screen().Split('\n').First(l => l.StartsWith("Box (99,333")).Contains(name); i++)
+        // A click shows on the screen only a frame later, so each look runs one frame first.
+        for (int i = 0; i < 5 && !Run("frames 1", "gui").Split('\n').First(l => l.StartsWith("Box (99,333")).Contains(name); i++)
             Run("click 530 200", "frames 1");
     }
 
     /// <summary>From the menu's main screen: chooses the car and the track, then starts the race.</summary>
-    public void StartRace(string vehicle = "buggy", string track = "Level One", int raceRow = 0)
+    public void StartRace(string vehicle = "Buggy", string track = "Level One", int raceRow = 0)
     {
         Run("frames 1", "click 210 560", "frames 1");
         Choose(vehicle);
