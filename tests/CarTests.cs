@@ -142,7 +142,8 @@ public class CarTests
         using var s = new Session();
         Globals.LoadTrack("level1");
         Transform track = Host.Find("Track").transform;
-        Transform ground = track.Find("ground"), hut = track.Find("hut");
+        Transform ground = Host.Find("ground").transform, hut = Host.Find("hut").transform;
+        Assert.True(ground.parent == track && hut.parent == track);
         Assert.Equal((4, 6, "Terrain"), (ground.GetComponent<MeshFilter>().sharedMesh.vertices.Length, ground.GetComponent<MeshFilter>().sharedMesh.triangles.Length, ground.gameObject.tag));
         Assert.Equal((8, 36), (hut.GetComponent<MeshFilter>().sharedMesh.vertices.Length, hut.GetComponent<MeshFilter>().sharedMesh.triangles.Length));
         Assert.Equal(new Vector3(30, 0, 10), hut.position);

@@ -219,7 +219,7 @@ public class RaceTests
             "add tree SkidTrail", "axis Vertical 1", "axis Horizontal 1", "frames 60");
         Assert.Matches(@"GUIText buggy \d+ mph \\nGear: 1/5\\nRevs \d+%\\nThrottle: 100%", s.Screen());
         Wheel wheel = Host.Find("WheelHubFL").GetComponent<Wheel>();
-        Assert.Equal(wheel.car.CurrentSteerAngle, Host.Find("Collider From File").transform.localEulerAngles.y, 1);
+        Assert.Equal(wheel.car.CurrentSteerAngle, Host.Find("Collider From File").transform.localRotation.eulerAngles.y, 1);
         Assert.Equal(rest + wheel.suspensionSpringPos * skid.up, skid.localPosition);
         Assert.False(tree);
         s.NoExceptions();

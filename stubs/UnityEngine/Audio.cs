@@ -16,11 +16,8 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1, pitch = 1, minDistance = 1, maxDistance = 500;
         public bool loop;
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
             Host.Print("sound " + (clip == null ? "(none)" : clip.name) + " on " + gameObject.name + (loop ? " (loop)" : string.Empty));
         }
 
@@ -28,15 +25,12 @@ namespace UnityEngine
         {
             Host.Print("sound " + (oneShot == null ? "(none)" : oneShot.name) + " on " + gameObject.name);
         }
-
-        public void Stop() { isPlaying = false; }
     }
 
     /// <summary>Reads a file:// address at once and names the clip after the file.</summary>
     public class WWW
     {
         public bool isDone { get { return true; } }
-        public string error { get; private set; }
         public AudioClip audioClip { get; private set; }
 
         public WWW(string url)
@@ -44,7 +38,6 @@ namespace UnityEngine
             string path = url.StartsWith("file://") ? url.Substring(7) : url;
             audioClip = new AudioClip { name = Path.GetFileName(path) };
             if (File.Exists(path)) audioClip.data = File.ReadAllBytes(path);
-            else error = "Couldn't open file " + path;
         }
     }
 }

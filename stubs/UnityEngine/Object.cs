@@ -37,15 +37,6 @@ namespace UnityEngine
             return original is Component ? (Object)map[original] : clone;
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object clone = Instantiate(original);
-            Transform t = clone is Component c ? c.transform : ((GameObject)clone).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return clone;
-        }
-
         public override string ToString() { return name; }
     }
 
@@ -57,8 +48,6 @@ namespace UnityEngine
         internal bool activeSelf = true;
         public string tag = "Untagged";
         public Transform transform { get; private set; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] types)
         {
@@ -123,18 +112,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
 
-        public T GetComponentInChildren<T>() where T : class
-        {
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform.children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return null;
-        }
-
         public bool CompareTag(string t) { return tag == t; }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -186,7 +163,6 @@ namespace UnityEngine
         public AudioSource audio { get { return gameObject.audio; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
         public bool CompareTag(string t) { return gameObject.CompareTag(t); }
         internal virtual Component CloneComponent() { return (Component)MemberwiseClone(); }
     }

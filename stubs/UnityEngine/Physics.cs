@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
     public enum PhysicMaterialCombine { Average, Multiply, Minimum, Maximum }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
     public class PhysicMaterial : Object
     {
@@ -21,21 +20,16 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor = Vector3.one;
+        public Vector3 velocity, centerOfMass, inertiaTensor = Vector3.one;
         public float mass = 1, drag, angularDrag = 0.05f;
         public Quaternion inertiaTensorRotation = Quaternion.identity;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
-        public bool isKinematic;
-
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
         /// <summary>Only the part of a force in the car's plane of motion moves it.</summary>
-        public void AddForce(Vector3 force, ForceMode mode)
+        public void AddForce(Vector3 force)
         {
-            float dt = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1;
-            float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? mass : 1;
-            Vector3 dv = force * (dt / m);
+            Vector3 dv = force * (Time.deltaTime / mass);
             velocity += dv - transform.up * Vector3.Dot(dv, transform.up);
         }
 
@@ -54,7 +48,6 @@ namespace UnityEngine
         /// <summary>One fixed step: a car moves by its wheels, anything else by its velocity.</summary>
         internal void Step(float dt)
         {
-            if (isKinematic) return;
             var wheels = Wheels().ToList();
             if (wheels.Count > 0)
             {
@@ -119,9 +112,8 @@ namespace UnityEngine
 
     public struct WheelHit
     {
-        public Vector3 point, normal;
-        public float force, forwardSlip, sidewaysSlip;
-        public Collider collider;
+        public Vector3 point;
+        public float forwardSlip, sidewaysSlip;
     }
 
     /// <summary>Always grounded; reports no slip.</summary>
@@ -136,7 +128,7 @@ namespace UnityEngine
 
         public bool GetGroundHit(out WheelHit hit)
         {
-            hit = new WheelHit { point = transform.TransformPoint(center) - transform.up * radius, normal = transform.up, collider = this };
+            hit = new WheelHit { point = transform.TransformPoint(center) - transform.up * radius };
             return true;
         }
     }
@@ -144,8 +136,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; set; }
-        public Vector3 point;
-        public float distance;
     }
 
     public class Collision

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4, DXT1 = 10, DXT5 = 12 }
+    public enum TextureFormat { RGBA32 = 4, DXT1 = 10, DXT5 = 12 }
 
     public class Texture : Object
     {
@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public void LoadRawTextureData(byte[] data) { raw = data; }
-        public byte[] GetRawTextureData() { return raw; }
         public void SetPixels32(Color32[] colors) { pixels = colors; }
         public Color32[] GetPixels32() { return pixels; }
         public void Apply() { }
@@ -52,7 +51,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         bool instanced;
 
@@ -101,7 +99,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class Camera : Behaviour
