@@ -24,11 +24,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        public const float step = 0.02f;
+        internal const float step = 0.02f;
         public static float timeScale = 1;
         public static float time { get; internal set; }
         public static float deltaTime { get { return step * timeScale; } }
-        public static float fixedDeltaTime { get { return step; } }
+        internal static float fixedDeltaTime { get { return step; } }
     }
 
     public static class Debug

@@ -36,11 +36,9 @@ namespace UnityEngine
             if (clone.activeInHierarchy) clone.AwakeAll();
             return original is Component ? (Object)map[original] : clone;
         }
-
-        public override string ToString() { return name; }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane }
+    public enum PrimitiveType { Sphere }
 
     public class GameObject : Object
     {
@@ -65,7 +63,7 @@ namespace UnityEngine
             return go;
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
@@ -210,7 +208,7 @@ namespace UnityEngine
             if (result is IEnumerator routine) StartCoroutine(routine);
         }
 
-        public Coroutine StartCoroutine(IEnumerator routine)
+        internal Coroutine StartCoroutine(IEnumerator routine)
         {
             var c = new Coroutine { routine = routine };
             coroutines.Add(c);
@@ -227,7 +225,7 @@ namespace UnityEngine
         }
     }
 
-    public class Coroutine
+    internal class Coroutine
     {
         internal IEnumerator routine;
         internal float waitUntil;

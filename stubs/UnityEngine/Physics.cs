@@ -79,7 +79,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
         public PhysicMaterial material, sharedMaterial;
     }
 
@@ -164,7 +163,7 @@ namespace UnityEngine
             var bodies = Host.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Rigidbody>()).Where(r => r != null).ToList();
             foreach (Rigidbody r in bodies) r.Step(dt);
             var triggers = Host.objects.Where(o => o.activeInHierarchy)
-                .SelectMany(o => o.components.OfType<BoxCollider>()).Where(b => b.isTrigger && b.enabled && !b.destroyed).ToList();
+                .SelectMany(o => o.components.OfType<BoxCollider>()).Where(b => b.isTrigger && !b.destroyed).ToList();
             foreach (Rigidbody r in bodies)
                 foreach (BoxCollider box in triggers)
                 {

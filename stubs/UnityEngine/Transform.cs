@@ -36,7 +36,7 @@ namespace UnityEngine
         }
 
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); }
         }
