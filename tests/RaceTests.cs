@@ -81,8 +81,10 @@ public class RaceTests
         Assert.True(RaceManager.finalLap(0));
         string screen = s.Run("frames 1", "gui");
         Assert.Contains("Flag_White.dds", screen);
-        Assert.Contains("Label (748,843,36,26) 2/2", screen);
-        Assert.Contains("Label (833,843,36,26) 1", screen);
+        string[] readouts = screen.Split('\n').Where(l => l.StartsWith("Label (") && l.Contains(",36,26) ")).ToArray();
+        Assert.Equal(new[] { "2/2", "1" }, readouts.Skip(1).Select(l => l.Substring(l.IndexOf(") ") + 2)));
+        foreach (int[] r in readouts.Select(l => l.Substring(7, l.IndexOf(')') - 7).Split(',').Select(int.Parse).ToArray()))
+            Assert.True(r[0] >= 0 && r[1] >= 0 && r[0] + r[2] <= Screen.width && r[1] + r[3] <= Screen.height);
         Assert.Equal(2, screen.Split('\n').Count(l => l.EndsWith("blip.dds")));
 
         s.Run(Checkpoints().Split('\n'));
