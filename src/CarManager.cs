@@ -187,12 +187,14 @@ public class CarManager : MonoBehaviour {
 		if (!FrontLeft.isGrounded){
 			if (rigidbody.velocity.magnitude < 0.75f) {
 				down = true;
-				// downTime only grows while down is set, and only ResetCar clears it, so a car
-				// that lands again still carries its accumulated time.
+				// downTime grows while down is set; landing or ResetCar clears it.
 				if (downTime > 1.5f) {
 					ResetCar();
 				}
 			}
+		} else {
+			down = false;
+			downTime = 0;
 		}
 		
 		//Safe Check if character goes out of bounds

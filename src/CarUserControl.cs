@@ -45,13 +45,13 @@ public class CarUserControl : MonoBehaviour
 				{
 					foreach(Touch touch in Input.touches)
 					{
-						// A touch in the middle third passes all three checks and ends with h = -1
-						// and v = -1.
-						if(touch.position.x <  Screen.width - Screen.width / 3)  
+						// The left third steers left, the right third steers right and the middle
+						// third reverses.
+						if(touch.position.x >  Screen.width - Screen.width / 3)  
 						{
 							h = 1;
 						}
-						if(touch.position.x >  Screen.width / 3)  
+						if(touch.position.x <  Screen.width / 3)  
 						{
 							h = -1;
 						}
@@ -113,11 +113,11 @@ public class CarUserControl : MonoBehaviour
 
 			if(rigidbody.velocity.magnitude - speed > 5f)
 			{
-				v = -1f;
+				v = -0.75f;
 			}
 			if(rigidbody.velocity.magnitude - speed > 10f)
 			{
-				v = -0.75f;
+				v = -1f;
 			}
 
 			// Each later ray check overwrites h and v, so the longer rays and finally the forward

@@ -524,7 +524,6 @@ public class Globals : MonoBehaviour
                 bb.transform.position = Globals.Vector3FromString(value);
                 wmbb.transform.parent = vehicle.transform;
                 wmbb.transform.position = bb.transform.position;
-                wmbb.transform.localScale = new Vector3(-1, 1, -1);
             }
 
             if (parameter.StartsWith("br2_wheelhub="))
@@ -535,6 +534,7 @@ public class Globals : MonoBehaviour
                 wmbr.transform.parent = vehicle.transform;
                 br2.transform.position = Globals.Vector3FromString(value);
                 wmbr.transform.position = br2.transform.position;
+                wmbr.transform.localScale = new Vector3(-1, 1, -1);
             }
 
             if (parameter.StartsWith("fl_wheelhub="))
@@ -855,7 +855,7 @@ public class Globals : MonoBehaviour
             }
             else
             {
-                terra = new GameObject("NOMESHFOUND");
+                terra = new GameObject("NOMESHFOUND", new System.Type[] { typeof(MeshCollider) });
             }
 
             terra.tag = "Terrain";
@@ -901,7 +901,7 @@ public class Globals : MonoBehaviour
             }
             else
             {
-                colPoly = new GameObject("ERROR LOADING BOUND");
+                colPoly = new GameObject("ERROR LOADING BOUND", new System.Type[] { typeof(MeshFilter) });
             }
 
             // Only the mesh is kept. The loaded object is destroyed, and the collider holder gets

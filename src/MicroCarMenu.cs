@@ -35,12 +35,12 @@ public class MicroCarMenu : UnityEngine.MonoBehaviour
     public static bool hudmapOn;
 
     /// <summary>
-    /// Reads one races/&lt;name&gt;.txt file for each comma-separated name. An empty list still
-    /// yields one entry with an empty name.
+    /// Reads one races/&lt;name&gt;.txt file for each comma-separated name. An empty list yields
+    /// no races.
     /// </summary>
     Globals.RaceInfo[] GetRaceInfo(string trackName, string racenamesString)
     {
-        string[] racenames=racenamesString.Split(',');
+        string[] racenames=racenamesString.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
 		List<Globals.RaceInfo> tempraceinfo=new List<Globals.RaceInfo>();
 
         for (int curRace=0;curRace<racenames.Length;curRace++)
@@ -342,7 +342,7 @@ public class MicroCarMenu : UnityEngine.MonoBehaviour
             string tmp=line.Split(' ')[1];
             consoleString+=">"+tmp+"\n";
         }
-        else if (line.StartsWith("genbound "))
+        else if (line.StartsWith("genbound ") && line.Split(' ').Length>2)
         {
             // Needs two arguments: a mesh path relative to the data path, and an output path. The
             // six numbers written are bounds center x,y,z then size x,y,z.
@@ -589,6 +589,7 @@ public class MicroCarMenu : UnityEngine.MonoBehaviour
 				if (UnityEngine.GUI.Button(new UnityEngine.Rect(505,552,136,38),string.Empty,UnityEngine.GUIStyle.none))
 				{
 					menuid=5;
+					resetClicks=0;
 					audio.PlayOneShot(clickClip);
 				}
 				
@@ -612,8 +613,8 @@ public class MicroCarMenu : UnityEngine.MonoBehaviour
 			{
 				if (UnityEngine.GUI.Button(new UnityEngine.Rect(13,552,135,37),string.Empty,UnityEngine.GUIStyle.none))
 				{
-					// The reset needs two clicks. The second click wipes money and unlocks and
-					// quits. The counter is never cleared when leaving the screen.
+					// The reset needs two clicks on one visit to the screen. The second click
+					// wipes money and unlocks and quits.
 					if (resetClicks==1)
 					{
 						UnityEngine.PlayerPrefs.SetInt("money",0);

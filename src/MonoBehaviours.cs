@@ -161,11 +161,13 @@ public class RaceSceneInit : MonoBehaviour {
 						
 					AICar.AddComponent<CarManager>();
 					AICar.GetComponent<CarManager>().aiPlayer = true;
-					AICar.GetComponent<CarManager>().FrontLeft = player.GetComponent<CarController>().wheels[0].gameObject.GetComponent<WheelCollider>();
+					AICar.GetComponent<CarManager>().FrontLeft = AICar.GetComponent<CarController>().wheels[0].gameObject.GetComponent<WheelCollider>();
 					AICar.GetComponent<CarManager>().PublicAwake();
 						
 					GameObject AdditionalSound = new GameObject("AiAdditionalSound");
 					AdditionalSound.AddComponent<AudioSource>();
+					AdditionalSound.transform.position = AICar.transform.position;
+					AdditionalSound.transform.parent = AICar.transform;
 						
 					AudioSource aisource = AdditionalSound.GetComponent<AudioSource>();
 						

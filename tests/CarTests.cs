@@ -151,4 +151,15 @@ public class CarTests
         Assert.Equal("hut.dds", hut.renderer.sharedMaterial.mainTexture.name);
         s.NoExceptions();
     }
+
+    [Fact]
+    public void LoadTrackGoesOnPastAMissingModelAndBoundary()
+    {
+        using var s = new Session();
+        string lev = "levels/level1/level1.lev";
+        File.WriteAllText(lev, File.ReadAllText(lev).Replace("2=hut,", "2=rock,").Replace("2=wall,66", "2=fence,66"));
+        Globals.LoadTrack("level1");
+        Assert.Equal(new Vector3(30, 0, 10), Host.Find("rock").transform.position);
+        Assert.NotNull(Host.Find("Powerup 2"));
+    }
 }

@@ -119,6 +119,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void ATrackWithoutRacesStartsAFreeDrive()
+    {
+        using var s = new Session();
+        File.WriteAllText("levels/desert/desert.lev", File.ReadAllText("levels/desert/desert.lev").Replace("Races=dunes", "Races="));
+        Vehicles(s);
+        string screen = Click(s, 660, 560);
+        Assert.Contains("Desert", Box(screen));
+        Assert.DoesNotContain("Points:", screen);
+        s.Run("click 660 560", "frames 2");
+        Assert.Equal(("desert", ""), (Globals.track, Globals.race));
+        Assert.NotNull(Host.Find("Track"));
+        s.NoExceptions();
+    }
+
+    [Fact]
     public void OptionsSetQualitySaveTicksAndGoBack()
     {
         using var s = new Session();
@@ -148,6 +163,9 @@ public class MenuTests
         Click(s, 135, 279);
         Click(s, 136, 340);
         Assert.Equal((1, 1), (PlayerPrefs.GetInt("music"), PlayerPrefs.GetInt("hudmap")));
+        Assert.DoesNotContain("quit", Click(s, 18, 557));
+        Click(s, 660, 560);
+        Click(s, 510, 560);
         Assert.DoesNotContain("quit", Click(s, 18, 557));
         Assert.Contains("money=900", File.ReadAllLines("playerprefs.txt"));
         Assert.Contains("quit\n", Click(s, 18, 557));

@@ -27,6 +27,7 @@ public class RaceStartTests
         var c = ai.GetComponent<CarUserControl>();
         int points = File.ReadAllLines("levels/level1/races/oval_ai.txt").Length;
         Assert.Equal((true, points, points, 12f), (c.isAICar, c.aiCarPath.Length, c.aiCarSpeeds.Length, c.aiCarSpeeds[0]));
+        Assert.Same(ai, ai.GetComponent<CarManager>().FrontLeft.transform.parent);
         s.NoExceptions();
     }
 

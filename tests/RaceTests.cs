@@ -52,11 +52,13 @@ public class RaceTests
         Assert.True(Player.transform.position.z > 2);
         Assert.Equal(0, Player.transform.forward.x, 3);
         s.Run("touch 100 300", "frames 50");
-        Assert.True(Player.transform.forward.x > 0.1f);
+        Assert.True(Player.transform.forward.x < -0.1f);
         s.Run("touch 900 300", "frames 100");
-        Assert.True(Player.transform.forward.x < 0.1f);
+        Assert.True(Player.transform.forward.x > -0.1f);
+        Vector3 forward = Player.transform.forward;
         s.Run("touch 500 300", "frames 200");
         Assert.True(Vector3.Dot(Player.rigidbody.velocity, Player.transform.forward) < 0);
+        Assert.True(Vector3.Dot(forward, Player.transform.forward) > 0.95f);
     }
 
     [Fact]
